@@ -88,9 +88,9 @@ namespace Quest.Toad.SqlServer
         private void ViewOnCellValueChanged(object sender, CellValueChangedEventArgs e)
         {
             var gridView = sender as GridView;
-            // Value is copied into the row object only when the focused column changed; otherwise
-            // the binding has already updated the row.
-            if (object.ReferenceEquals(gridView.FocusedColumn, e.Column))
+            // An edit of the Value column is copied into the row object; the binding has
+            // already updated a changed name.
+            if (object.ReferenceEquals(columnValue, e.Column))
             {
                 var param = gridView.GetRow(e.RowHandle) as SqlServerExtraParameter;
                 param.Value = (string) e.Value;

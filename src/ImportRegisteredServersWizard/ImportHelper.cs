@@ -181,8 +181,9 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard
                         IFastRow row = ifastTable.Rows[(int)idMap[id]];
                         int parentId = GetParentFieldValue(row, nParentIdIndex, nBranchRootIdValue);
                         // Relies on the reverse order: a parent on the path was created just
-                        // before, so idMap already holds its node.
-                        BaseNode parentNode = nRootIdValue == parentId ? branchRoot : (BaseNode)idMap[parentId];
+                        // before, so idMap already holds its node; the top of a cut cycle hangs
+                        // from the branch root.
+                        BaseNode parentNode = nRootIdValue == parentId ? branchRoot : (idMap[parentId] as BaseNode ?? branchRoot);
                         ServerGroupNode groupNode = new ServerGroupNode((string)row[ConstantStrings.SqlTrlColumnName_Name]);
                         idMap[id] = parentNode.FindHierarchyNodeByID(parentNode.AddChild(groupNode));
                     }

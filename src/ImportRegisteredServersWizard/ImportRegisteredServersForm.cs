@@ -509,9 +509,9 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard
                 foreach (string groupName in groups)
                 {
                     ServerGroupNode childGroup = new ServerGroupNode(groupName);
+                    requiredNode.AddChild(childGroup);
                     childGroup.LoadFromRegister();
                     ImportRegisteredServersWizard.Controls.ServerSelectControl.LoadGroups(groupName, childGroup);
-                    requiredNode.AddChild(childGroup);
                 }
 
                 if (requiredNode.ChildrenCount == 0)

@@ -5,6 +5,7 @@ using System.Xml;
 
 using Quest.Toad.Exceptions;
 using Quest.Toad.ServiceManager;
+using Quest.Toad.ServiceManager.WindowsService;
 using Quest.Toad.Controls;
 using Quest.Toad.Gui.Confirmations;
 using Quest.Toad.Util;

@@ -274,6 +274,7 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.Controls
                     foreach (string GroupName in GroupNames)
                     {
                         ServerGroupNode root = new ServerGroupNode(GroupName);
+                        rootNode.AddChild(root);
                         root.LoadFromRegister();
                         // Subgroups are read only when the setting asks for them. Otherwise only
                         // top-level groups are loaded.
@@ -281,7 +282,6 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.Controls
                         {
                             LoadGroups(GroupName, root);
                         }
-                        rootNode.AddChild(root);
                     }
                     // This runs before rootNode is appended, so it picks the first child of the
                     // first tree already added, which is a management studio tree if one of those
@@ -436,10 +436,10 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.Controls
                 // "B" give "A\B" on Windows. The recursion passes that full path down to the next
                 // level.
                 root.FullPath2 = GroupName + System.IO.Path.DirectorySeparatorChar + s;
+                parent.AddChild(root);
                 root.LoadFromRegister();
 
                 LoadGroups(root.FullPath2, root);
-                parent.AddChild(root);
             }
         }
 

@@ -130,11 +130,13 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
                     tnSubnode = new ServerGroupNode();
                     // A servergroup without a Name attribute throws and aborts the whole import.
                     tnSubnode.Text = xnSubNode.Attributes["Name"].Value;
+                    node.AddChild(tnSubnode);
 
                     if ( xnSubNode.HasChildNodes )
                     {
                        DeserialHepler(tnSubnode, xnSubNode);
                     }
+                    continue;
                 }
                 // don't include the wrapper <servers>
                 else

@@ -1,5 +1,4 @@
 using System.Xml;
-using Quest.Toad.SqlServer.Dialogs.Wizards;
 
 namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
 {

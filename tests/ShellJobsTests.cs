@@ -1,0 +1,124 @@
+// Jobs 11, 13 and 16 as the Shell joins them: silent import at first start, Microsoft tool paths,
+// provider settings kept between runs. Each "start" runs in its own AppDomain (its own statics).
+using System;
+using System.IO;
+using System.Linq;
+using Microsoft.Win32;
+using Quest.Toad.ConnectionManager;
+using Quest.Toad.Db;
+using Quest.Toad.Settings;
+using Quest.Toad.SqlServer;
+using Quest.Toad.SqlServer.Common;
+using Quest.Toad.SqlServer.ServiceManager;
+using Quest.Toad.Util;
+using Xunit;
+
+namespace Tests
+{
+	public class ShellJobsTests
+	{
+		private static string NewFolder()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "ShellJobsTests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			return folder;
+		}
+
+		/// <summary>Runs one start of the program with its settings in folder; returns what it left in "result".</summary>
+		private static object Start(string folder, CrossAppDomainDelegate run)
+		{
+			AppDomain domain = AppDomain.CreateDomain("start", null, AppDomain.CurrentDomain.SetupInformation);
+			try
+			{
+				domain.SetData("folder", folder);
+				domain.DoCallBack(run);
+				return domain.GetData("result");
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+			}
+		}
+
+		/// <summary>Creates the key; disposing deletes the topmost key that did not exist before.</summary>
+		private sealed class ScratchKey : IDisposable
+		{
+			private readonly RegistryKey hive;
+			private readonly string created;
+			public readonly RegistryKey Key;
+
+			public ScratchKey(RegistryKey hive, string path)
+			{
+				this.hive = hive;
+				string[] parts = path.Split('\\');
+				for (int i = 1; i <= parts.Length && created == null; i++)
+				{
+					string part = string.Join("\\", parts.Take(i));
+					using (RegistryKey k = hive.OpenSubKey(part))
+						if (k == null)
+							created = part;
+				}
+				Key = hive.CreateSubKey(path);
+			}
+
+			public void Dispose()
+			{
+				Key.Close();
+				if (created != null)
+					hive.DeleteSubKeyTree(created);
+			}
+		}
+
+		private static void ShellStart()
+		{
+			ModuleSettings.Folder = (string)AppDomain.CurrentDomain.GetData("folder");
+			SqlServerProvider provider = new SqlServerProvider();
+			ProviderRegistry.Register(provider, new SqlServerServiceFactory());
+			provider.CreateImporter(null);
+			ModuleSettings.SaveAll();
+			AppDomain.CurrentDomain.SetData("result", Global.ConnHierarchy.FindGroup(typeof(SqlServerConnectMediator)).Connections
+				.Select(n => n.ConnectOptions.HostName).ToArray());
+		}
+
+		[Fact]
+		public void Job11SilentImportAddsRegisteredServersAtFirstStartOnly()
+		{
+			string folder = NewFolder();
+			using (ScratchKey group = new ScratchKey(Registry.CurrentUser, @"Software\Microsoft\Microsoft SQL Server\80\Tools\SQLEW\Registered Servers X\ShellJob11"))
+			{
+				group.Key.SetValue(@"SRV11\ONE", new byte[0]);
+				group.Key.SetValue("SRV11TWO", new byte[0]);
+				group.Key.Flush();
+				string[] first = (string[])Start(folder, ShellStart);
+				Assert.Contains(@"SRV11\ONE", first);
+				Assert.Contains("SRV11TWO", first);
+				Assert.Empty((string[])Start(folder, ShellStart));
+			}
+		}
+
+		[Fact]
+		public void Job13ToolPathsComeFromRegistryAndExistingFiles()
+		{
+			string dir = NewFolder();
+			Directory.CreateDirectory(Path.Combine(dir, "Binn"));
+			File.WriteAllText(Path.Combine(dir, "Binn", "SQL Server Enterprise Manager.MSC"), "");
+			File.WriteAllText(Path.Combine(dir, "Binn", "isqlw.exe"), "");
+			using (ScratchKey setup = new ScratchKey(Registry.LocalMachine, @"SOFTWARE\Microsoft\Microsoft SQL Server\80\Tools\ClientSetup"))
+			{
+				setup.Key.SetValue("SQLPath", dir);
+				MicrosoftToolChecker.Refresh();
+				try
+				{
+					Assert.Equal("mmc.exe \"" + dir + "\\Binn\\SQL Server Enterprise Manager.MSC\"", MicrosoftToolChecker.EnterpriseManagerPath);
+					Assert.Equal("\"" + dir + "\\Binn\\isqlw.exe\"", MicrosoftToolChecker.QueryAnalyzerPath);
+					Assert.Equal("", MicrosoftToolChecker.Profiler2000Path);
+					Assert.Equal("", MicrosoftToolChecker.ManagementStudio2008Path);
+				}
+				finally
+				{
+					MicrosoftToolChecker.Refresh();
+				}
+			}
+		}
+	}
+}
