@@ -140,7 +140,7 @@ namespace Tests
 <server><ProviderType>SqlServer</ProviderType><Name>Top</Name><Host>TOP1</Host><WinAuth>True</WinAuth></server>
 <servergroup Name='Prod'><servers><server><ProviderType>SqlServer</ProviderType><Name>Orders</Name><Host>PROD1</Host><User>app</User>
  <WinAuth>False</WinAuth><NetworkPacketSize>16384</NetworkPacketSize><NetworkProtocol>NamedPipes</NetworkProtocol></server></servers>
- <servergroup Name='Web'><server><ProviderType>SqlServer</ProviderType><Host>WEB1</Host><User>web</User><WinAuth>False</WinAuth><Database>Shop</Database></server></servergroup>
+ <servergroup Name='Web'><servers/><server><ProviderType>SqlServer</ProviderType><Host>WEB1</Host><User>web</User><WinAuth>False</WinAuth><Database>Shop</Database></server></servergroup>
 </servergroup></Platform></Hierarchy></Export>"), root);
 			Assert.Equal("Other tool", root.Text);
 			Assert.Equal("Top=TOP1,Prod{Orders=PROD1,Web{WEB1 (web), Shop=WEB1}}", Dump(root));
@@ -159,7 +159,7 @@ namespace Tests
 				key.Key.SetValue(@"SRV2\INST", new byte[0]);
 				key.Key.CreateSubKey("sub").SetValue("SRV3", new byte[0]);
 				key.Key.Flush();
-				// as the source page and the silent import read them
+				// as the silent import reads them (the source page leaves out subgroups)
 				RootNode root = new RootNode();
 				foreach (string groupName in ServerInfo.GetRegisteredGroups())
 				{

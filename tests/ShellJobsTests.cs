@@ -3,25 +3,33 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
+using DevExpress.XtraEditors;
 using Microsoft.Win32;
 using Quest.Toad.ConnectionManager;
 using Quest.Toad.Db;
 using Quest.Toad.Settings;
 using Quest.Toad.SqlServer;
 using Quest.Toad.SqlServer.Common;
+using Quest.Toad.SqlServer.ImportRegisteredServersWizard;
 using Quest.Toad.SqlServer.ServiceManager;
 using Quest.Toad.Util;
 using Xunit;
 
 namespace Tests
 {
-	public class ShellJobsTests
+	public class ShellJobsTests : IDisposable
 	{
-		private static string NewFolder()
+		private readonly string folder = Path.Combine(Path.GetTempPath(), "ShellJobsTests-" + Guid.NewGuid().ToString("N"));
+
+		public ShellJobsTests()
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "ShellJobsTests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
-			return folder;
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(folder, true);
 		}
 
 		/// <summary>Runs one start of the program with its settings in folder; returns what it left in "result".</summary>
@@ -83,11 +91,10 @@ namespace Tests
 		[Fact]
 		public void Job11SilentImportAddsRegisteredServersAtFirstStartOnly()
 		{
-			string folder = NewFolder();
 			using (ScratchKey group = new ScratchKey(Registry.CurrentUser, @"Software\Microsoft\Microsoft SQL Server\80\Tools\SQLEW\Registered Servers X\ShellJob11"))
 			{
-				group.Key.SetValue(@"SRV11\ONE", new byte[0]);
-				group.Key.SetValue("SRV11TWO", new byte[0]);
+				group.Key.SetValue(@"SRV11\ONE", new byte[] { 1 });
+				group.Key.SetValue("SRV11TWO", new byte[] { 1 });
 				group.Key.Flush();
 				string[] first = (string[])Start(folder, ShellStart);
 				Assert.Contains(@"SRV11\ONE", first);
@@ -99,18 +106,17 @@ namespace Tests
 		[Fact]
 		public void Job13ToolPathsComeFromRegistryAndExistingFiles()
 		{
-			string dir = NewFolder();
-			Directory.CreateDirectory(Path.Combine(dir, "Binn"));
-			File.WriteAllText(Path.Combine(dir, "Binn", "SQL Server Enterprise Manager.MSC"), "");
-			File.WriteAllText(Path.Combine(dir, "Binn", "isqlw.exe"), "");
+			Directory.CreateDirectory(Path.Combine(folder, "Binn"));
+			File.WriteAllText(Path.Combine(folder, "Binn", "SQL Server Enterprise Manager.MSC"), "");
+			File.WriteAllText(Path.Combine(folder, "Binn", "isqlw.exe"), "");
 			using (ScratchKey setup = new ScratchKey(Registry.LocalMachine, @"SOFTWARE\Microsoft\Microsoft SQL Server\80\Tools\ClientSetup"))
 			{
-				setup.Key.SetValue("SQLPath", dir);
+				setup.Key.SetValue("SQLPath", folder);
 				MicrosoftToolChecker.Refresh();
 				try
 				{
-					Assert.Equal("mmc.exe \"" + dir + "\\Binn\\SQL Server Enterprise Manager.MSC\"", MicrosoftToolChecker.EnterpriseManagerPath);
-					Assert.Equal("\"" + dir + "\\Binn\\isqlw.exe\"", MicrosoftToolChecker.QueryAnalyzerPath);
+					Assert.Equal("mmc.exe \"" + folder + "\\Binn\\SQL Server Enterprise Manager.MSC\"", MicrosoftToolChecker.EnterpriseManagerPath);
+					Assert.Equal("\"" + folder + "\\Binn\\isqlw.exe\"", MicrosoftToolChecker.QueryAnalyzerPath);
 					Assert.Equal("", MicrosoftToolChecker.Profiler2000Path);
 					Assert.Equal("", MicrosoftToolChecker.ManagementStudio2008Path);
 				}
@@ -119,6 +125,31 @@ namespace Tests
 					MicrosoftToolChecker.Refresh();
 				}
 			}
+		}
+
+		private static void WizardStart()
+		{
+			ModuleSettings.Folder = (string)AppDomain.CurrentDomain.GetData("folder");
+			ImportRegisteredServersForm.InvokeWizard();
+			Form form = Application.OpenForms.OfType<ImportRegisteredServersForm>().Single();
+			bool welcome = form.Controls.Find("pageWelcome", true).Single().Enabled;
+			if (welcome)
+			{
+				((CheckEdit)form.Controls.Find("checkShowNextTime", true).Single()).Checked = true;
+				form.Controls.Find("wizard", true).Single().Controls.OfType<Panel>().SelectMany(p => p.Controls.OfType<Button>())
+					.Single(b => b.Text == "Next >").PerformClick();
+			}
+			ModuleSettings.SaveAll();
+			SqlServerProviderSettings settings = SqlServerProviderSettings.Instance;
+			AppDomain.CurrentDomain.SetData("result", new[] { welcome, settings.HideWelcomePageImportServersWizard, settings.ImportRegisteredWizardAllowAutoInvoke });
+			form.Dispose();
+		}
+
+		[Fact]
+		public void Job16WelcomePageChoiceAndAutoInvokeFlagAreKeptBetweenRuns()
+		{
+			Assert.Equal(new[] { true, true, false }, (bool[])Start(folder, WizardStart));
+			Assert.Equal(new[] { false, true, false }, (bool[])Start(folder, WizardStart));
 		}
 	}
 }

@@ -2,10 +2,10 @@
 // factory, shows the connection hierarchy, keeps it in one connections file, and calls the module's commands.
 using System;
 using System.Data.Common;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using DevExpress.XtraBars;
@@ -13,6 +13,7 @@ using Quest.Toad.ConnectionManager;
 using Quest.Toad.Db;
 using Quest.Toad.Exceptions;
 using Quest.Toad.Grouping;
+using Quest.Toad.Notification;
 using Quest.Toad.Settings;
 using Quest.Toad.SqlServer;
 using Quest.Toad.SqlServer.Azure;
@@ -26,7 +27,7 @@ namespace Shell
 {
 	public sealed class MainForm : Form
 	{
-		public static readonly string Folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SqlServerProviderShell");
+		static readonly string Folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SqlServerProviderShell");
 		static readonly string ConnectionsFile = Path.Combine(Folder, "Connections.xml");
 		readonly SqlServerProvider provider = new SqlServerProvider();
 		readonly SqlServerServiceFactory serviceFactory = new SqlServerServiceFactory();
@@ -72,7 +73,6 @@ namespace Shell
 			Controls.Add(tree);
 			Controls.Add(menu);
 			MainMenuStrip = menu;
-			tree.NodeMouseDoubleClick += (s, e) => Run(() => EditConnection(Selected()));
 			Redraw();
 		}
 
@@ -110,8 +110,9 @@ namespace Shell
 
 		static void ShowError(Exception e)
 		{
-			InformationException info = e as InformationException;
-			MessageBox.Show(e.Message, Global.ApplicationTitle, MessageBoxButtons.OK, info != null ? info.Icon : MessageBoxIcon.Error);
+			while (e is TargetInvocationException && e.InnerException != null)
+				e = e.InnerException;
+			NotificationManager.Exception(Global.MainWindow, e);
 		}
 
 		void Redraw()
@@ -152,39 +153,43 @@ namespace Shell
 			ConnectMediator edited = mediator == null ? ConnectMediator.CreateInstance(provider.ConnectMediatorType) : ConnectMediator.CreateInstance(mediator);
 			BaseConnectionPropertiesPanel panel = provider.CreateConnectionPanel();
 			panel.InitUI(edited, mediator == null ? ConnectionFormStyle.Create : ConnectionFormStyle.Edit);
-			if (Dialog(mediator == null ? "New connection" : "Edit connection", panel) != DialogResult.OK)
-				return;
-			panel.SaveChanges(edited);
-			if (mediator == null)
-				Add(edited);
-			else
-			{
-				mediator.Copy(edited);
-				Redraw();
-			}
+			Dialog(mediator == null ? "New connection" : "Edit connection", panel, () => {
+				panel.SaveChanges(edited);
+				if (mediator == null)
+					Add(edited);
+				else
+				{
+					mediator.Copy(edited);
+					Redraw();
+				}
+			});
 		}
 
-		DialogResult Dialog(string title, Control content)
+		/// <summary>Shows the control with OK and Cancel; ok runs after OK, before the control is disposed.</summary>
+		void Dialog(string title, Control content, Action ok)
 		{
 			using (Form form = new Form { Text = title, StartPosition = FormStartPosition.CenterParent })
 			{
-				Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK }, cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+				Button okButton = new Button { Text = "OK", DialogResult = DialogResult.OK }, cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
 				FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, Height = 34 };
-				buttons.Controls.AddRange(new Control[] { cancel, ok });
+				buttons.Controls.AddRange(new Control[] { cancel, okButton });
 				form.ClientSize = new Size(Math.Max(content.Width, 300), content.Height + buttons.Height);
 				content.Dock = DockStyle.Fill;
 				form.Controls.Add(content);
 				form.Controls.Add(buttons);
-				form.AcceptButton = ok;
+				form.AcceptButton = okButton;
 				form.CancelButton = cancel;
-				return form.ShowDialog(this);
+				if (form.ShowDialog(this) == DialogResult.OK)
+					ok();
 			}
 		}
 
 		string Ask(string title, string text)
 		{
 			TextBox box = new TextBox { Text = text, Width = 500, Height = 24 };
-			return Dialog(title, box) == DialogResult.OK ? box.Text : null;
+			string answer = null;
+			Dialog(title, box, () => answer = box.Text);
+			return answer;
 		}
 
 		void NewFromString()
@@ -231,14 +236,13 @@ namespace Shell
 
 		void ServiceManager()
 		{
-			ConnectMediator m = tree.SelectedNode != null && tree.SelectedNode.Tag is ConnHostNode ? Selected() : null;
+			ConnectMediator m = tree.SelectedNode == null ? null : ((Node)tree.SelectedNode.Tag).ConnectOptions;
 			Control control = serviceFactory.GetServiceDefinitionControl(m == null ? null : provider.GetDefaultService(m));
-			if (Dialog("Service manager", control) != DialogResult.OK)
-				return;
-			XmlDocument doc = new XmlDocument();
-			XmlElement root = (XmlElement)doc.AppendChild(doc.CreateElement("Services"));
-			bool saved = serviceFactory.CreateServiceXml(control, root);
-			MessageBox.Show("CreateServiceXml returned " + saved + "\n" + doc.OuterXml, "Service manager");
+			Dialog("Service manager", control, () => {
+				XmlDocument doc = new XmlDocument();
+				bool saved = serviceFactory.CreateServiceXml(control, (XmlElement)doc.AppendChild(doc.CreateElement("Services")));
+				MessageBox.Show("CreateServiceXml returned " + saved + "\n" + doc.OuterXml, "Service manager");
+			});
 		}
 
 		static void ListTools(ToolStripMenuItem menu)
@@ -254,21 +258,7 @@ namespace Shell
 				new { Name = "Query Analyzer", Path = MicrosoftToolChecker.QueryAnalyzerPath },
 				new { Name = "Profiler 2000", Path = MicrosoftToolChecker.Profiler2000Path } };
 			foreach (var tool in tools)
-			{
-				string command = tool.Path;
-				ToolStripMenuItem item = Item(tool.Name + ": " + command, () => StartCommand(command));
-				item.Enabled = command.Length > 0;
-				menu.DropDownItems.Add(item);
-			}
-		}
-
-		/// <summary>Runs a command line as the tools give it: a quoted program, or a program and a quoted argument.</summary>
-		static void StartCommand(string command)
-		{
-			if (command.StartsWith("\""))
-				Process.Start(command.Trim('"'));
-			else
-				Process.Start(command.Substring(0, command.IndexOf(' ')), command.Substring(command.IndexOf(' ') + 1));
+				menu.DropDownItems.Add(new ToolStripMenuItem(tool.Name + ": " + tool.Path) { Enabled = tool.Path.Length > 0 });
 		}
 
 		void Share(bool connect)

@@ -1,5 +1,7 @@
 // Stand-in for SQL Server: serves one instance described by an XML data file over TDS 7.x (TCP)
 // and answers SQL Browser requests (UDP). Enough for Mono's SqlClient with Encrypt=False.
+// It listens on every local address, as SQL Server does: Mono resolves this machine's own name to
+// its interface address, not to 127.0.0.1, and the module asks the SQL Browser there.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,13 +62,13 @@ namespace SqlServerStandIn
 		// Port 0 picks a free port; browserPort < 0 starts no SQL Browser.
 		public void Start(int port, int browserPort = 1434)
 		{
-			listener = new TcpListener(IPAddress.Loopback, port);
+			listener = new TcpListener(IPAddress.Any, port);
 			listener.Start();
 			Port = ((IPEndPoint)listener.LocalEndpoint).Port;
 			Run(() => { while (true) { TcpClient c = listener.AcceptTcpClient(); lock (clients) clients.Add(c); Run(() => Serve(c)); } });
 			if (browserPort >= 0)
 			{
-				browser = new UdpClient(new IPEndPoint(IPAddress.Loopback, browserPort));
+				browser = new UdpClient(new IPEndPoint(IPAddress.Any, browserPort));
 				Run(Browse);
 			}
 		}
@@ -346,7 +348,7 @@ namespace SqlServerStandIn
 			string path = args.Where((a, k) => i < 0 || k != i && k != i + 1).FirstOrDefault() ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample-data.xml");
 			Server server = new Server(path);
 			server.Start(i < 0 ? 1433 : int.Parse(args[i + 1]));
-			Console.WriteLine("SQL Server stand-in on 127.0.0.1:{0}, SQL Browser on UDP 127.0.0.1:1434", server.Port);
+			Console.WriteLine("SQL Server stand-in on TCP port {0}, SQL Browser on UDP port 1434", server.Port);
 			Thread.Sleep(Timeout.Infinite);
 		}
 	}

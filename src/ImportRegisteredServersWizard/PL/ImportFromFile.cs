@@ -142,14 +142,14 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
                 else
                 {
                     // A servers wrapper adds its children to the current node instead of a node of
-                    // its own. An empty wrapper falls through and adds null.
+                    // its own; an empty wrapper adds nothing.
                     if ( xnSubNode.Name.Equals("servers", StringComparison.CurrentCultureIgnoreCase) )
                     {
                         if ( xnSubNode.HasChildNodes )
                         {
                             DeserialHepler(node, xnSubNode);
-                            continue;
                         }
+                        continue;
                     }
                     else if ( xnSubNode.Name.Equals("server", StringComparison.CurrentCultureIgnoreCase) )
                     {

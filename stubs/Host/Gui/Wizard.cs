@@ -23,7 +23,21 @@ namespace Quest.Toad.Controls.Wizard
 
 	public class WizardPage : Panel
 	{
+		private readonly Label header = new Label { Dock = DockStyle.Top, Height = 48 };
+		private string title, description;
+
+		public WizardPage() { Controls.Add(header); }
+
 		public WizardPageStyle PageStyle { get; set; }
+		public string Title { get { return title; } set { title = value; header.Text = title + "\n" + description; } }
+		public string Description { get { return description; } set { description = value; header.Text = title + "\n" + description; } }
+
+		// The header is docked first, so the page's own controls fill the space below it.
+		protected override void OnControlAdded(ControlEventArgs e)
+		{
+			base.OnControlAdded(e);
+			header.SendToBack();
+		}
 		public event EventHandler ShowFromNext;
 		public event PageEventHandler CloseFromNext;
 
