@@ -55,33 +55,6 @@ namespace Tests
 		}
 
 		/// <summary>Creates the key; disposing deletes the topmost key that did not exist before.</summary>
-		private sealed class ScratchKey : IDisposable
-		{
-			private readonly string created;
-			public readonly RegistryKey Key;
-
-			public ScratchKey(string path)
-			{
-				for (int i = path.IndexOf('\\'); created == null; i = path.IndexOf('\\', i + 1))
-				{
-					string part = i < 0 ? path : path.Substring(0, i);
-					using (RegistryKey k = Registry.CurrentUser.OpenSubKey(part))
-						if (k == null)
-							created = part;
-					if (i < 0)
-						break;
-				}
-				Key = Registry.CurrentUser.CreateSubKey(path);
-			}
-
-			public void Dispose()
-			{
-				Key.Close();
-				if (created != null)
-					Registry.CurrentUser.DeleteSubKeyTree(created);
-			}
-		}
-
 		[Fact]
 		public void ManagementStudio2005And2008FilesGiveTheirServers()
 		{
@@ -154,7 +127,7 @@ namespace Tests
 		public void EnterpriseManagerGroupsAndSubgroupsComeFromTheRegistry()
 		{
 			string name = "import-" + Guid.NewGuid().ToString("N");
-			using (ScratchKey key = new ScratchKey(@"Software\Microsoft\Microsoft SQL Server\80\Tools\SQLEW\Registered Servers X\" + name))
+			using (ScratchKey key = new ScratchKey(Registry.CurrentUser, @"Software\Microsoft\Microsoft SQL Server\80\Tools\SQLEW\Registered Servers X\" + name))
 			{
 				key.Key.SetValue(@"SRV2\INST", new byte[0]);
 				key.Key.CreateSubKey("sub").SetValue("SRV3", new byte[0]);
@@ -177,7 +150,7 @@ namespace Tests
 		public void QuestCentralRegistrationsComeFromItsKeyAndTheSourceIsHiddenWithoutIt()
 		{
 			string path = @"Software\Quest Software\Quest Central\SQL Server\Registered Servers";
-			using (ScratchKey key = new ScratchKey(path))
+			using (ScratchKey key = new ScratchKey(Registry.CurrentUser, path))
 			{
 				key.Key.SetValue("QC1", "");
 				key.Key.CreateSubKey("prod").CreateSubKey("web").SetValue(@"WEB\A", "");
