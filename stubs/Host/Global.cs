@@ -223,10 +223,8 @@ namespace Quest.Toad.Exceptions
 		public InformationException(MessageBoxIcon icon, Confirmations confirmation, string message, Exception innerException) : base(message, innerException)
 		{
 			Icon = icon;
-			Confirmation = confirmation;
 		}
 
 		public MessageBoxIcon Icon { get; private set; }
-		public Confirmations Confirmation { get; private set; }
 	}
 }
