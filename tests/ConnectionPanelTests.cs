@@ -1,4 +1,5 @@
-// Job 1: the connection properties panel edits a connection that has a server.
+// Job 1: the connection properties panel starts a new connection on this computer's first instance and edits one.
+using System;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -29,6 +30,20 @@ namespace Tests
 			if (grid.IsCurrentCellInEditMode)
 				grid.CancelEdit();
 			return error;
+		}
+
+		[Fact]
+		public void NewConnectionStartsOnThisComputersFirstInstance()
+		{
+			var m = ConnectMediator.CreateInstance(typeof(SqlServerConnectMediator));
+			var panel = new SqlServerProvider().CreateConnectionPanel();
+			using (var form = new Form())
+			{
+				form.Controls.Add(panel);
+				form.Show();
+				panel.InitUI(m, ConnectionFormStyle.Create);
+				Assert.Equal(Environment.MachineName, Find<ButtonEdit>(panel, "editCtrlServerName").Text);
+			}
 		}
 
 		[Fact]

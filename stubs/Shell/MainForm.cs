@@ -38,9 +38,36 @@ namespace Shell
 		{
 			Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
 			Application.ThreadException += (s, e) => ShowError(e.Exception);
+			Application.AddMessageFilter(new KeyErrors());
 			ModuleSettings.Folder = Folder;
 			Console.WriteLine("Settings and connections: " + Folder);
 			Application.Run(new MainForm());
+		}
+
+		/// <summary>
+		/// Mono lets an exception from key handling (a Leave handler run by Tab, a button run by Enter) escape a
+		/// dialog's message loop, which closes the dialog and the next one with it; here it goes to ThreadException,
+		/// as on Windows, and the dialog stays. Keys for an open menu or drop-down (Mono's KeyboardCapture) go their way.
+		/// </summary>
+		sealed class KeyErrors : IMessageFilter
+		{
+			static readonly PropertyInfo KeyboardCapture = typeof(Application).GetProperty("KeyboardCapture", BindingFlags.NonPublic | BindingFlags.Static);
+
+			public bool PreFilterMessage(ref Message m)
+			{
+				const int WM_KEYDOWN = 0x100;
+				bool captured = KeyboardCapture != null && KeyboardCapture.GetValue(null) != null;
+				Control control = m.Msg == WM_KEYDOWN && !captured ? Control.FromChildHandle(m.HWnd) : null;
+				try
+				{
+					return control != null && control.PreProcessMessage(ref m);
+				}
+				catch (Exception e)
+				{
+					Application.OnThreadException(e);
+					return true;
+				}
+			}
 		}
 
 		MainForm()
