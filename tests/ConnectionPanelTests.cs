@@ -84,6 +84,7 @@ namespace Tests
 				grid.CurrentCell = grid[0, ws];
 				typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
 					.Invoke(grid, new object[] { new KeyEventArgs(Keys.Delete) });
+				Assert.Equal("Duplicate parameter", Edit(grid, grid.Rows.Count - 1, 0, "Application Name"));
 
 				var saved = (SqlServerConnectMediator)ConnectMediator.CreateInstance(typeof(SqlServerConnectMediator));
 				saved.SqlServerExtraParameters.Add("Workstation ID", "ws1");

@@ -179,7 +179,9 @@ namespace DevExpress.XtraGrid.Views.Grid
 			OptionsBehavior = new GridOptionsBehavior(Update);
 			grid.KeyDown += (s, e) => KeyDown?.Invoke(this, e);
 			grid.CellBeginEdit += OnCellBeginEdit;
-			grid.CellEndEdit += (s, e) => Settle();
+			// Mono raises no CellEndEdit when an edit is cancelled (Escape), but it removes the editing control
+			// whenever an edit ends, committed or cancelled.
+			grid.ControlRemoved += (s, e) => { if (!grid.IsCurrentCellInEditMode) Settle(); };
 			grid.CurrentCellChanged += (s, e) => { if (pending != null && grid.CurrentCell?.OwningRow != pending) Settle(); };
 			grid.CellValidating += OnCellValidating;
 			grid.CellValueChanged += OnCellValueChanged;
