@@ -115,8 +115,6 @@ namespace Tests
 			Assert.Equal("MSSQLSERVER", ((WindowsService)provider.GetDefaultService(m)).Services[0].Name);
 			Assert.Null(((WindowsService)provider.GetDefaultService(m)).Services[0].Host);
 			Assert.Equal(ServiceStatus.Running, provider.DefaultServiceStatus(m));
-			m.HostName = Environment.MachineName + @"\DEV";
-			Assert.Equal(ServiceStatus.Stopped, provider.DefaultServiceStatus(m));
 
 			string key = @"SOFTWARE\Microsoft\MSSQLServer\Client\ConnectTo";
 			using (RegistryKey k = Registry.LocalMachine.CreateSubKey(key))

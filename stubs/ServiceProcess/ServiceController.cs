@@ -8,15 +8,11 @@ using System.Xml;
 
 namespace System.ServiceProcess
 {
+	/// <summary>The statuses services.xml uses, with their Windows values.</summary>
 	public enum ServiceControllerStatus
 	{
 		Stopped = 1,
-		StartPending,
-		StopPending,
-		Running,
-		ContinuePending,
-		PausePending,
-		Paused
+		Running = 4
 	}
 
 	/// <summary>A Component, as on Windows: callers compiled against the framework call Component.Dispose.</summary>
