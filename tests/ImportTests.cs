@@ -188,6 +188,19 @@ namespace Tests
 			ImportHelper.ImportFromCMSConnections(root, groups, conns);
 			Assert.Equal(@"B{A{C{In cycle=CYC}}},CMS Connections{Production{Web{Web front=WEBSQL\WEB}},Reporting=REPORTSRV},Orphan=ORPH", Dump(root));
 			Assert.True(Find<ServerNode>(root, "Orphan").ConnectionParams.NTAuth);
+
+			// a group moved straight to another parent keeps its ID and leaves the old parent
+			BaseNode web = Find<ServerGroupNode>(root, "Web"), cms = Find<ServerGroupNode>(root, "CMS Connections");
+			int webId = web.ID;
+			cms.AddChild(web);
+			Assert.Equal(@"B{A{C{In cycle=CYC}}},CMS Connections{Production{},Reporting=REPORTSRV,Web{Web front=WEBSQL\WEB}},Orphan=ORPH", Dump(root));
+			Assert.Same(web, root.FindHierarchyNodeByID(webId));
+
+			// a group without a parent hangs from the branch root, also when that is not the tree's root
+			ServerGroupNode branch = new ServerGroupNode("Branch");
+			new RootNode().AddChild(branch);
+			ImportHelper.ImportFromCMSConnections(branch, Table("Id,ParentId,NodeId,Name,Description", new object[] { 5, null, 0, "Loose", null }), Table("ParentId,NodeId,Name,ServerName"));
+			Assert.Equal("Loose{},CMS Connections{}", Dump(branch));
 		}
 
 		[Fact]

@@ -152,7 +152,7 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard
                     while (idMap[id] is int)
                     {
                         path.Add(id);
-                        int parentId = GetParentFieldValue(ifastTable.Rows[(int)idMap[id]], nParentIdIndex, nBranchRootIdValue);
+                        int parentId = GetParentFieldValue(ifastTable.Rows[(int)idMap[id]], nParentIdIndex, nRootIdValue);
                         // Cycle test: comparing the parent with the middle element of the path
                         // finds a loop once the path has gone around it about twice.
                         if (path[path.Count / 2] == parentId)
@@ -179,7 +179,7 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard
                     {
                         id = path[i];
                         IFastRow row = ifastTable.Rows[(int)idMap[id]];
-                        int parentId = GetParentFieldValue(row, nParentIdIndex, nBranchRootIdValue);
+                        int parentId = GetParentFieldValue(row, nParentIdIndex, nRootIdValue);
                         // Relies on the reverse order: a parent on the path was created just
                         // before, so idMap already holds its node; the top of a cut cycle hangs
                         // from the branch root.

@@ -146,6 +146,7 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
                 throw new InvalidOperationException(string.Format("Root node: '{0}' can't be added as child one", baseNode));
             }
 
+            LeaveOldParent(baseNode);
             ChildrenInternal.Value.Add(baseNode);
             OnAdd(baseNode);
 
@@ -159,10 +160,24 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
                 throw new InvalidOperationException(string.Format("Root node: '{0}' can't be inserted as child one", baseNode));
             }
 
+            LeaveOldParent(baseNode);
             ChildrenInternal.Value.Insert(nIndex, baseNode);
             OnAdd(baseNode);
 
             return baseNode.ID;
+        }
+
+        /// <summary>
+        /// A node moved directly from one parent to another leaves the old parent's child list and
+        /// ID map first; it keeps its parent reference, so OnAdd keeps its ID.
+        /// </summary>
+        private static void LeaveOldParent(BaseNode baseNode)
+        {
+            if (baseNode.ParentNode != null)
+            {
+                baseNode.ParentNode.ChildrenInternal.Value.Remove(baseNode);
+                baseNode.ParentNode.HierarchyNodes.Remove(baseNode.ID);
+            }
         }
 
         private void OnAdd(BaseNode baseNode)
@@ -175,7 +190,8 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
                 baseNode.ID = TakeNewID();
             }
             baseNode.ParentNode = this;
-            // SortedList.Add throws if the ID is already registered in the hierarchy.
+            // SortedList.Add throws if the ID is already registered in the hierarchy; a moved
+            // node's ID was taken out by LeaveOldParent.
             HierarchyNodes.Add(baseNode.ID, baseNode);
         }
 

@@ -288,9 +288,7 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
             subNodeInst = xn.SelectSingleNode("WinAuth");                        
             if ( subNodeInst != null )
             {
-                // This check is case-sensitive, unlike AutoConnect and EncryptConnection, so
-                // "true" reads as false here.
-                treeNode.ConnectionParams.NTAuth = (subNodeInst.InnerText == "True");
+                treeNode.ConnectionParams.NTAuth = subNodeInst.InnerText.Equals("True", StringComparison.InvariantCultureIgnoreCase);
             }
 
             subNodeInst = xn.SelectSingleNode("AutoConnect");

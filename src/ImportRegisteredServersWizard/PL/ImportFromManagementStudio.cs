@@ -31,7 +31,9 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
                 }
             }
 
-            parseNode(nodeMainSqlServer, RootNode);
+            // A file without the SQL Server engine branch adds nothing.
+            if (nodeMainSqlServer != null)
+                parseNode(nodeMainSqlServer, RootNode);
         }
 
         /// <summary>
