@@ -119,9 +119,8 @@ namespace Quest.Toad.SqlServer
             if (view != null)
             {
                 var duplicate = false;
-                // Only edits of the name column are checked. A name equal to any existing row
-                // name, including this row's own unchanged name, counts as a duplicate; an empty
-                // name overrides that message with "Missing name".
+                // Only edits of the name column are checked. A name equal to another row's name
+                // counts as a duplicate; an empty name overrides that message with "Missing name".
                 if (object.ReferenceEquals(view.FocusedColumn, columnName))
                 {
                     var newName = (string) e.Value;
@@ -130,7 +129,7 @@ namespace Quest.Toad.SqlServer
                     {
                         foreach (var extraParameter in extraParameters)
                         {
-                            if (extraParameter.Name == newName)
+                            if (extraParameter.Name == newName && !object.ReferenceEquals(extraParameter, param))
                             {
                                 duplicate = true;
                             }
@@ -204,6 +203,13 @@ namespace Quest.Toad.SqlServer
         public override void RefreshUI(ConnectMediator connectOptions)
         {
             this.connectMediator = connectOptions as SqlServerConnectMediator;
+            if (connectMediator == null)
+            {
+                // Another provider's mediator (see InitUI) is shown and edited through a SQL Server
+                // copy of its shared settings.
+                connectMediator = (SqlServerConnectMediator)ConnectMediator.CreateInstance(typeof(SqlServerConnectMediator));
+                connectMediator.Copy(connectOptions);
+            }
             base.RefreshUI(connectMediator);
 
             // The handler is detached while the host name is written from the mediator, so loading
@@ -291,7 +297,7 @@ namespace Quest.Toad.SqlServer
         /// <param name="connectOptions"></param>
         public override void SaveChanges(ConnectMediator connectOptions)
         {
-            var connDetails = connectOptions as SqlServerConnectMediator;
+            var connDetails = connectOptions as SqlServerConnectMediator ?? connectMediator;
             connDetails.HostName = this.editCtrlServerName.Text.Trim();
             connDetails.WindowsAuthentication = this.comboBoxEditAuthentication.SelectedIndex == 0;
 
@@ -300,8 +306,8 @@ namespace Quest.Toad.SqlServer
             if (!connDetails.WindowsAuthentication)
             {
                 connDetails.UserName = this.editCtrlLogin.Text.Trim();
-                // The password is written only when the user changed it or it was left hidden by
-                // SetCredentials, so an untouched stored value is not overwritten.
+                // The password is written only when the user changed it, so an untouched stored
+                // value, shown or left hidden by SetCredentials, is not overwritten.
                 if (this.passwordModified)
                 {
                     connDetails.Password = this.editCtrlPassword.Text;
@@ -320,6 +326,11 @@ namespace Quest.Toad.SqlServer
             setNetworkProtocol(connDetails);
 
             SyncronizeExtraParameters(connectOptions);
+            // Another provider's mediator takes the shared settings back from the copy.
+            if (!object.ReferenceEquals(connDetails, connectOptions))
+            {
+                connectOptions.Copy(connDetails);
+            }
             //Analysts only
             if (MapValidation.IsAnalystsApp())
             {
@@ -452,9 +463,9 @@ namespace Quest.Toad.SqlServer
             editCtrlLogin.Enabled = !isWindowsAuthentication;
             lblLogin.Enabled = editCtrlLogin.Enabled;
 
-            // Reset before filling the password box; it is set true below only when a stored
-            // password exists but is not shown, so SaveChanges keeps the stored value instead of
-            // saving the empty box.
+            // Reset before filling the password box; it stays false when a stored password exists
+            // but is not shown, so SaveChanges keeps the stored value instead of saving the empty
+            // box.
             this.passwordModified = false;
             if (isWindowsAuthentication)
             {
@@ -473,7 +484,7 @@ namespace Quest.Toad.SqlServer
                     editCtrlPassword.Text = string.Empty;
 
                     if (connectMediator.Password != null && connectMediator.Password.Length > 0)
-                        this.passwordModified = true;
+                        this.passwordModified = false;
                 }
             }
             editCtrlPassword.Enabled = !isWindowsAuthentication;

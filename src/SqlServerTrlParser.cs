@@ -28,11 +28,11 @@ namespace Quest.Toad.SqlServer
 			get
 			{
 				StringBuilder sb = new StringBuilder();
-				// Only user and instance are written, so a default database set here is not part
-				// of the produced string.
-				sb.AppendFormat(CultureInfo.InvariantCulture, "{0}://{1}@{2}",
+				// A default database follows the user after a colon, as the setter reads it.
+				sb.AppendFormat(CultureInfo.InvariantCulture, "{0}://{1}{2}@{3}",
 					SCHEME_TYPE,
 					Encode(user),
+					string.IsNullOrEmpty(defaultDatabase) ? string.Empty : ":" + Encode(defaultDatabase),
 					Encode(serverInstance));
 				return sb.ToString();
 			}
@@ -48,8 +48,7 @@ namespace Quest.Toad.SqlServer
 				if (i >= 0)
 				{
 					user = Decode(userInfo.Substring(0, i));
-					// The database part is taken as is, without Decode, unlike user and instance.
-					defaultDatabase = userInfo.Substring(i + 1);
+					defaultDatabase = Decode(userInfo.Substring(i + 1));
 				}
 				else
 				{

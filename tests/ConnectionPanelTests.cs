@@ -46,6 +46,35 @@ namespace Tests
 			}
 		}
 
+		private sealed class OtherProvidersMediator : ConnectMediator
+		{
+			public override string ProviderType { get { return "Other"; } }
+			public override string DescriptionShort { get { return HostName; } }
+			public override string DescriptionLong { get { return HostName; } }
+			public override bool UsesPassword { get { return true; } }
+			public override string HostNameDefault { get { return "other"; } }
+			protected override bool CanConnectInternal { get { return true; } }
+			protected override bool IsEqualInternal(ConnectMediator mediator) { return false; }
+			protected override void CopyInternal(ConnectMediator source) { }
+		}
+
+		[Fact]
+		public void AnotherProvidersSettingsAreEditedAndAStoredPasswordNotShownIsKept()
+		{
+			var other = new OtherProvidersMediator { HostName = "db1", UserName = "sa", Password = "kept" };
+			var panel = new SqlServerProvider().CreateConnectionPanel();
+			using (var form = new Form())
+			{
+				form.Controls.Add(panel);
+				form.Show();
+				panel.InitUI(other, ConnectionFormStyle.Connect);
+				Assert.Equal("", Find<TextEdit>(panel, "editCtrlPassword").Text);
+				Find<TextEdit>(panel, "editCtrlLogin").Text = "app";
+				panel.SaveChanges(other);
+				Assert.Equal(new object[] { "db1", "app", "kept" }, new object[] { other.HostName, other.UserName, Encryption.Decrypt(other.Password) });
+			}
+		}
+
 		[Fact]
 		public void TypedSettingsAndGridParametersReachTheMediator()
 		{

@@ -68,9 +68,10 @@ namespace Tests
 		public void TrlGoesBothWays()
 		{
 			string trl = provider.Trl(Mediator("dbhost"));
-			Assert.Equal("sqlserver://sa@dbhost", trl);
+			Assert.Equal("sqlserver://sa:Sales@dbhost", trl);
 			var parser = new SqlServerTrlParser(trl);
 			Assert.Equal("sa", parser.User);
+			Assert.Equal("Sales", parser.DefaultDatabase);
 			Assert.Equal("dbhost", parser.ServerInstance);
 			parser = new SqlServerTrlParser(provider.Trl(Mediator(@"srv\dev,1433")));
 			Assert.Equal(@"srv\dev,1433", parser.ServerInstance);
