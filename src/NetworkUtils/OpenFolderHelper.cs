@@ -43,24 +43,25 @@ namespace Quest.Toad.SqlServer.NetworkUtils
 			string procName = "EXECUTE master.dbo.xp_dirtree @diskName, 1, 1";
 			StringCollection folders = new StringCollection();
 
-			SqlConnection conn = new SqlConnection( m_connParam.GetConnectionString() );
-			SqlCommand cmd = new SqlCommand( procName, conn );
-			// A null disk name is sent as an empty string, so the parameter value is never DBNull.
-			cmd.Parameters.AddWithValue( "@diskName", diskName ?? string.Empty );
-			conn.Open();
-			SqlDataReader reader = cmd.ExecuteReader();
-			while( reader.Read() )
+			// The connection and reader are closed on every path, an exception included.
+			using( SqlConnection conn = new SqlConnection( m_connParam.GetConnectionString() ) )
 			{
-				// xp_dirtree marks folders with 0 in the file column; files are skipped.
-				if( reader["file"].ToString() == "0" )
+				SqlCommand cmd = new SqlCommand( procName, conn );
+				// A null disk name is sent as an empty string, so the parameter value is never DBNull.
+				cmd.Parameters.AddWithValue( "@diskName", diskName ?? string.Empty );
+				conn.Open();
+				using( SqlDataReader reader = cmd.ExecuteReader() )
 				{
-					folders.Add( reader["subdirectory"].ToString() );
+					while( reader.Read() )
+					{
+						// xp_dirtree marks folders with 0 in the file column; files are skipped.
+						if( reader["file"].ToString() == "0" )
+						{
+							folders.Add( reader["subdirectory"].ToString() );
+						}
+					}
 				}
 			}
-			reader.Close();
-			// The connection and reader are not in using blocks, so an exception before this point
-			// leaves them open until they are collected.
-			conn.Close();
 			return folders;
 		}
 		
@@ -71,18 +72,20 @@ namespace Quest.Toad.SqlServer.NetworkUtils
 		public StringCollection GetDisks()
 		{
 			StringCollection disks = new StringCollection();
-			SqlConnection conn = new SqlConnection( m_connParam.GetConnectionString() );
-			// Argument 2 limits xp_availablemedia to fixed disks; each row's name column holds a
-			// drive root.
-			SqlCommand cmd = new SqlCommand( "exec xp_availablemedia 2", conn );
-			conn.Open();
-			SqlDataReader reader = cmd.ExecuteReader();
-			while( reader.Read() )
+			using( SqlConnection conn = new SqlConnection( m_connParam.GetConnectionString() ) )
 			{
-				disks.Add( reader["name"].ToString() );
+				// Argument 2 limits xp_availablemedia to fixed disks; each row's name column holds a
+				// drive root.
+				SqlCommand cmd = new SqlCommand( "exec xp_availablemedia 2", conn );
+				conn.Open();
+				using( SqlDataReader reader = cmd.ExecuteReader() )
+				{
+					while( reader.Read() )
+					{
+						disks.Add( reader["name"].ToString() );
+					}
+				}
 			}
-			reader.Close();
-			conn.Close();
 			return disks;
 		}
     }

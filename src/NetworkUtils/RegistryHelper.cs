@@ -23,16 +23,17 @@ namespace Quest.Toad.SqlServer.NetworkUtils
 			// the first backslash picks the hive and the rest is opened read-only.
 			Microsoft.Win32.RegistryKey regKey =
 				ConvertStringToRegistryKey(baseKey(Key)).OpenSubKey(subKey(Key));
-			// A missing key is reported here, but a missing value in a key that has other values
-			// is not caught: GetValue then returns null and ToString throws.
+			// A missing key or value is reported with an ApplicationException.
 			if (regKey == null) throw new ApplicationException("Wrong registry key '" + Key + "'");
 			if (regKey.ValueCount == 0) 
 				throw new ApplicationException("Wrong value name '" + ValueName + "'");
 			// The value is always returned as a string, so DWORD and multi-string values come back
 			// as their text form rather than their native type.
-			object tmp = regKey.GetValue(ValueName).ToString();
+			object tmp = regKey.GetValue(ValueName);
 			regKey.Close();
-			return tmp;
+			if (tmp == null)
+				throw new ApplicationException("Wrong value name '" + ValueName + "'");
+			return tmp.ToString();
 		}
 		
 		/// <summary>
@@ -51,16 +52,17 @@ namespace Quest.Toad.SqlServer.NetworkUtils
 			Microsoft.Win32.RegistryKey regKey = ConvertStringToRegistryKey(baseKey).OpenSubKey(subKey(Key), true);
 			if (regKey == null)
 			{
-				// When CreateKey is false and the key is absent, regKey stays null and the
-				// SetValue call below throws.
+				// When CreateKey is false and the key is absent, that is reported as in GetValue.
 				if (CreateKey)// создадим новый ключ
 				{
-					regBaseKey.CreateSubKey(subKey(Key));
+					regBaseKey.CreateSubKey(subKey(Key)).Close();
 					regBaseKey.Close();
 					// The key is opened again after creation because the handle from CreateSubKey
-					// is discarded and the base handle was closed just above.
+					// is closed and the base handle was closed just above.
 					regKey = ConvertStringToRegistryKey(baseKey).OpenSubKey(subKey(Key), true);
 				}
+				else
+					throw new ApplicationException("Wrong registry key '" + Key + "'");
 			}			
 			
 			regKey.SetValue(ValueName, Value);
@@ -85,7 +87,7 @@ namespace Quest.Toad.SqlServer.NetworkUtils
 		public static void CreateKey(string Key)
 		{
 			Microsoft.Win32.RegistryKey regBaseKey = ConvertStringToRegistryKey(baseKey(Key));
-			regBaseKey.CreateSubKey(subKey(Key));
+			regBaseKey.CreateSubKey(subKey(Key)).Close();
 		}
 
 		/// <summary>

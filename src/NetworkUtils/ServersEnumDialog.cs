@@ -749,8 +749,16 @@ namespace Quest.Toad.SqlServer.NetworkUtils
         private void m_timerRefresh_Elapsed(object sender, ElapsedEventArgs e)
         {
             Global.Invoke(new ThreadStart(refreshList));
-            m_timerRefresh.Interval = c_refreshInterval2;
-            m_timerRefresh.Start();
+            // Restarted on the UI thread, where endLoad runs, and only while this timer is still
+            // the dialog's: a timer that endLoad closed or replaced stays stopped.
+            Global.Invoke(new ThreadStart(delegate
+            {
+                if (object.ReferenceEquals(sender, m_timerRefresh))
+                {
+                    m_timerRefresh.Interval = c_refreshInterval2;
+                    m_timerRefresh.Start();
+                }
+            }));
         }
 
         /// <summary>

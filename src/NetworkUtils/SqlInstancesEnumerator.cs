@@ -250,6 +250,10 @@ namespace Quest.Toad.SqlServer.NetworkUtils
 
                 try
                 {
+                    // Completes the receive; its errors go to EnumError below.
+                    EndPoint remoteEndPoint = new IPEndPoint(IPAddress.Any, 0);
+                    this.m_socket.EndReceiveFrom(ar, ref remoteEndPoint);
+
                     byte[] buf = (byte[])ar.AsyncState;
 
                     // Searches for the first zero from index 3, skipping the three leading bytes.
@@ -387,6 +391,12 @@ namespace Quest.Toad.SqlServer.NetworkUtils
         {
             lock (this)
             {
+                // A tick that waited on the lock while Stop ran finds the table cleared.
+                if (this.m_serverInfos == null)
+                {
+                    return;
+                }
+
                 foreach (ServerInfo server in m_serverInfos.Values)
                 {
                     start(server);

@@ -112,9 +112,11 @@ namespace Quest.Toad.SqlServer.ServiceManager
 
                     // Reading Status only checks that the agent service exists; the value is not
                     // used. If it is missing, InvalidOperationException skips the agent element.
-                    ServiceControllerStatus status = controller.Status;
-
-                    controller.Dispose();
+                    // The controller is disposed either way.
+                    using (controller)
+                    {
+                        ServiceControllerStatus status = controller.Status;
+                    }
                     
                     elem = root.OwnerDocument.CreateElement("Service");
                     elem.SetAttribute("Name", service.AgentName);

@@ -87,6 +87,8 @@ namespace Quest.Toad.SqlServer.NetworkUtils.Share
                 string.Empty,
                 CONNECT_INTERACTIVE);
 
+            // The strings that StructureToPtr copied out are freed with the struct.
+            Marshal.DestroyStructure(netResourceHandle, typeof(NETRESOURCE));
             Marshal.FreeHGlobal(netResourceHandle);
             if (result == 0)//NO_ERROR
             {
