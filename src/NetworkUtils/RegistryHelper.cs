@@ -26,7 +26,10 @@ namespace Quest.Toad.SqlServer.NetworkUtils
 			// A missing key or value is reported with an ApplicationException.
 			if (regKey == null) throw new ApplicationException("Wrong registry key '" + Key + "'");
 			if (regKey.ValueCount == 0) 
+			{
+				regKey.Close();
 				throw new ApplicationException("Wrong value name '" + ValueName + "'");
+			}
 			// The value is always returned as a string, so DWORD and multi-string values come back
 			// as their text form rather than their native type.
 			object tmp = regKey.GetValue(ValueName);
