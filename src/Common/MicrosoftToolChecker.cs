@@ -60,7 +60,7 @@ namespace Quest.Toad.SqlServer.Common
                 // An empty string means "not found" and is cached too, so a missing tool is not
                 // looked up again until Refresh.
                 if (instance.managementStudio2008Path == null)
-                    instance.managementStudio2008Path = FindTool(REG_SQL10_KEY, @"VSShell\Common7\IDE\" + MS2008);
+                    instance.managementStudio2008Path = FindTool(REG_SQL10_KEY, SHELL_DIR + MS2008);
                 return instance.managementStudio2008Path;
             }
         }
@@ -86,7 +86,7 @@ namespace Quest.Toad.SqlServer.Common
             get
             {
                 if (instance.managementStudio2005Path == null)
-                    instance.managementStudio2005Path = FindTool(REG_SQL9_KEY, @"VSShell\Common7\IDE\" + MS2005);
+                    instance.managementStudio2005Path = FindTool(REG_SQL9_KEY, SHELL_DIR + MS2005);
                 return instance.managementStudio2005Path;
             }
         }

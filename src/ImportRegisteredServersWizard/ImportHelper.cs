@@ -39,9 +39,9 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard
         internal static void ImportFromCMSConnections(BaseNode baseNodeParent, IConnection iconnection)
         {
             TrlParser parser = new TrlParser(iconnection.TypeTrlPath);
-            parser.Type = "CMSGROUPS";
+            parser.Type = StringsTrls.trlCMSGroups;
             ITrl groupsTrl = TrlScheme.CreateTrl(parser.ToString(), iconnection);
-            parser.Type = "CMSCONNECTIONS";
+            parser.Type = StringsTrls.trlCMSConnections;
             ITrl connsTrl = TrlScheme.CreateTrl(parser.ToString(), iconnection);
             // The TRL tables are copied because rows are changed below: the root row is added and
             // node-ID columns are overwritten.
