@@ -354,32 +354,32 @@ namespace Quest.Toad.SqlServer
         /// </summary>
         private void SyncronizeExtraParameters(ConnectMediator connectOptions)
         {
-            var isCreate = connectOptions as SqlServerConnectMediator;
-            if (isCreate != null)
+            var sqlMediator = connectOptions as SqlServerConnectMediator;
+            if (sqlMediator != null)
             {
                 
                 foreach (var extraParameter in extraParameters)
                 {
                     var value = string.Empty;
                     //If exists, update it
-                    if(isCreate.SqlServerExtraParameters.TryGetValue(extraParameter.Name, out value))
+                    if(sqlMediator.SqlServerExtraParameters.TryGetValue(extraParameter.Name, out value))
                     {
                         // Only changed values are written back, so matching entries are left
                         // untouched.
                         if (string.Compare(value, extraParameter.Value, StringComparison.Ordinal) != 0)
                         {
-                            isCreate.SqlServerExtraParameters[extraParameter.Name] = extraParameter.Value;
+                            sqlMediator.SqlServerExtraParameters[extraParameter.Name] = extraParameter.Value;
                         }
                     }
                     else //Otherwise, add it.
                     {
-                        isCreate.SqlServerExtraParameters.Add(extraParameter.Name, extraParameter.Value);
+                        sqlMediator.SqlServerExtraParameters.Add(extraParameter.Name, extraParameter.Value);
                     }
                 }
                 //If deleted from grid, remove from parameter
                 var remove = new System.Collections.Generic.List<string>();
                 bool exists;
-                foreach (var param in isCreate.SqlServerExtraParameters)
+                foreach (var param in sqlMediator.SqlServerExtraParameters)
                 {
                     exists = false;
                     foreach (var item in extraParameters)
@@ -399,7 +399,7 @@ namespace Quest.Toad.SqlServer
                 {
                     foreach (var item in remove)
                     {
-                        isCreate.SqlServerExtraParameters.Remove(item);
+                        sqlMediator.SqlServerExtraParameters.Remove(item);
                     }
                 }
             }

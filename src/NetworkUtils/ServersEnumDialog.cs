@@ -67,8 +67,8 @@ namespace Quest.Toad.SqlServer.NetworkUtils
 
             m_lblDomain.Text = string.Empty;
 
-            m_treeList.DoubleClick += new EventHandler(m_list_DoubleClick);
-            m_treeList.KeyDown += new KeyEventHandler(m_list_KeyDown);
+            m_treeList.DoubleClick += new EventHandler(m_treeList_DoubleClick);
+            m_treeList.KeyDown += new KeyEventHandler(m_treeList_KeyDown);
 
 			beginLoad();
 		}
@@ -657,12 +657,12 @@ namespace Quest.Toad.SqlServer.NetworkUtils
         }
 
         #region Events handling
-        private void m_list_DoubleClick(object sender, EventArgs e)
+        private void m_treeList_DoubleClick(object sender, EventArgs e)
         {
             selectServer();
         }
 
-        private void m_list_KeyDown(object sender, KeyEventArgs e)
+        private void m_treeList_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Enter)
                 selectServer();
@@ -909,9 +909,9 @@ namespace Quest.Toad.SqlServer.NetworkUtils
 
             private static int compareColumn4(ListViewItem item1, ListViewItem item2)
             {
-                string comment1 = item1.SubItems[3].Text;
-                string comment2 = item2.SubItems[3].Text;
-                int ret = string.Compare(comment1, comment2, true);
+                string version1 = item1.SubItems[3].Text;
+                string version2 = item2.SubItems[3].Text;
+                int ret = string.Compare(version1, version2, true);
 
                 if (ret == 0)
                     return compareColumn1(item1, item2);

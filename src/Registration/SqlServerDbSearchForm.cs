@@ -357,16 +357,16 @@ namespace Quest.Toad.SqlServer.Registration
 
           foreach (SqlServerShortDbInfo dbInfo in dbNames)
           {
-            // select node parent
-            DevExpress.XtraTreeList.Nodes.TreeListNode parentNode;
+            // the database node, under its folder
+            DevExpress.XtraTreeList.Nodes.TreeListNode dbNode;
             if (dbInfo.IsSystemObject)
-              parentNode = this.mainTree.AppendNode(null, systemDbNode);
+              dbNode = this.mainTree.AppendNode(null, systemDbNode);
             else if (dbInfo.IsFederationMember)
             {
-              parentNode = this.mainTree.AppendNode(null, userFederationMembersNode);
+              dbNode = this.mainTree.AppendNode(null, userFederationMembersNode);
             }
             else
-              parentNode = this.mainTree.AppendNode(null, userDbNode);
+              dbNode = this.mainTree.AppendNode(null, userDbNode);
 
             string dbKey = String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} ({1})", dbInfo.Name, dbInfo.Owner);
             // An empty owner makes "name ()"; removing three characters also drops the space, so
@@ -377,23 +377,23 @@ namespace Quest.Toad.SqlServer.Registration
             // set node image
             if (dbInfo.HasAccess)
             {
-              parentNode.SelectImageIndex = parentNode.ImageIndex = (int)ToadImages.Database;
-              parentNode.Tag = dbInfo;
+              dbNode.SelectImageIndex = dbNode.ImageIndex = (int)ToadImages.Database;
+              dbNode.Tag = dbInfo;
               // The database the connection opened in is marked as the default with a composite
               // icon.
               if (dbInfo.Name.Equals(databaseInfo.defaultDatabase))
               {
                 dbKey += " " + Toad.ConnectionManager.ConnectMediator.DatabaseDefault;
-                parentNode.SelectImageIndex = parentNode.ImageIndex = Quest.Toad.Controls.CompositeImageManager.CompositeImageIndex((int)ToadImages.Default, (int)ToadImages.Database);
+                dbNode.SelectImageIndex = dbNode.ImageIndex = Quest.Toad.Controls.CompositeImageManager.CompositeImageIndex((int)ToadImages.Default, (int)ToadImages.Database);
               }
-              parentNode[0] = dbKey;
+              dbNode[0] = dbKey;
             }
             else
             {
               // Databases without access get no Tag, which keeps OK disabled and shows the "Cannot
               // Access" tooltip.
-              parentNode.SelectImageIndex = parentNode.ImageIndex = Quest.Toad.Controls.CompositeImageManager.CompositeImageIndex((int)ToadImages.RedLock, (int)ToadImages.Database);
-              parentNode[0] = dbKey;
+              dbNode.SelectImageIndex = dbNode.ImageIndex = Quest.Toad.Controls.CompositeImageManager.CompositeImageIndex((int)ToadImages.RedLock, (int)ToadImages.Database);
+              dbNode[0] = dbKey;
             }
           }
 

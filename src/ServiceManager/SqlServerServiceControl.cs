@@ -41,10 +41,9 @@ namespace Quest.Toad.SqlServer.ServiceManager
         #region Code
 
         /// <summary>
-        /// Wired to the host box's Leave event rather than to value changes, so services are
-        /// re-read once when focus leaves, not on each keystroke.
+        /// Services are re-read once when focus leaves the host box, not on each keystroke.
         /// </summary>
-        private void hostName_EditValueChanged(object sender, EventArgs e)
+        private void hostName_Leave(object sender, EventArgs e)
         {
             UpdateServers();
         }
@@ -201,7 +200,7 @@ namespace Quest.Toad.SqlServer.ServiceManager
             this.hostName.Name = "hostName";
             this.hostName.Properties.Mask.EditMask = resources.GetString("hostName.Properties.Mask.EditMask");
             this.hostName.Properties.Mask.MaskType = ((DevExpress.XtraEditors.Mask.MaskType)(resources.GetObject("hostName.Properties.Mask.MaskType")));
-            this.hostName.Leave += new System.EventHandler(this.hostName_EditValueChanged);
+            this.hostName.Leave += new System.EventHandler(this.hostName_Leave);
             // 
             // label1
             // 
