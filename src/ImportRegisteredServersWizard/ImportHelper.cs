@@ -21,7 +21,7 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard
         /// ID of the synthetic group that holds all central management server groups; its parent ID
         /// is one less, 0, which marks the top of the branch.
         /// </summary>
-        public const int CMSConnecttionsDataHierarcyRootIDValue = 1;
+        public const int CMSConnectionsDataHierarchyRootIDValue = 1;
 
         internal static BaseNode GetNodeList()
         {
@@ -62,11 +62,11 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard
                     int nGroupTreeNodeIdIndex = fastTableGroups.Columns.IndexOf(ConstantStrings.SqlTrlColumnName_NodeId);
                     int nConnParentGroupIdIndex = fastTableConns.Columns.IndexOf(ConstantStrings.SqlTrlColumnName_ParentId);
                     int nConnTreeNodeIdIndex = fastTableConns.Columns.IndexOf(ConstantStrings.SqlTrlColumnName_NodeId);
-                    int nRootIdValue = CMSConnecttionsDataHierarcyRootIDValue - 1;
+                    int nRootIdValue = CMSConnectionsDataHierarchyRootIDValue - 1;
 
                     // add the group holding all central management server connections
                     object[] rootValues = new object[fastTableGroups.Columns.Count];
-                    rootValues[nGroupIdIndex] = new SqlInt32(CMSConnecttionsDataHierarcyRootIDValue);
+                    rootValues[nGroupIdIndex] = new SqlInt32(CMSConnectionsDataHierarchyRootIDValue);
                     rootValues[nGroupParentIdIndex] = new SqlInt32(nRootIdValue);
                     rootValues[fastTableGroups.Columns.IndexOf(ConstantStrings.SqlTrlColumnName_Name)] =
                         Global.GetString(typeof(ImportHelper), "CMS Connections");

@@ -347,37 +347,37 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard
         #region Statistics
         private string MakeStatistic(bool before)
         {
-            string tempValue = string.Empty;
+            string statistic = string.Empty;
 
             List<string> importNodesSelected = serverSelectControl.GetImportNodes();
             if (importNodesSelected.Count > 0)
             {
                 if (before)
                 {
-                    tempValue += Global.GetString(typeof(ImportRegisteredServersForm), "The connection information for the following connections/groups will be imported:");
+                    statistic += Global.GetString(typeof(ImportRegisteredServersForm), "The connection information for the following connections/groups will be imported:");
                 }
                 else
                 {
-                    tempValue += Global.GetString(typeof(ImportRegisteredServersForm), "The connection information for the following connections/groups has been successfully imported:");    
+                    statistic += Global.GetString(typeof(ImportRegisteredServersForm), "The connection information for the following connections/groups has been successfully imported:");    
                 }
 
                 foreach (string item in importNodesSelected)
                 {
-                    tempValue += Environment.NewLine + item;
+                    statistic += Environment.NewLine + item;
                 }
-                tempValue += Environment.NewLine + Environment.NewLine;
+                statistic += Environment.NewLine + Environment.NewLine;
             }
 
-            return tempValue;
+            return statistic;
         }
 
-        private void helper(List<string> ar, BaseNode node)
+        private void CollectMovableNodeTexts(List<string> texts, BaseNode node)
         {
             foreach (BaseNode item in node.Children)
             {
-                if ((!ar.Contains(item.Text)) && (item.CanMove))
-                    ar.Add(item.Text);
-                helper(ar, item);
+                if ((!texts.Contains(item.Text)) && (item.CanMove))
+                    texts.Add(item.Text);
+                CollectMovableNodeTexts(texts, item);
             }
         }
 

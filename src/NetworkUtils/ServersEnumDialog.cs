@@ -41,8 +41,8 @@ namespace Quest.Toad.SqlServer.NetworkUtils
 
         private System.ComponentModel.Container components;
 
-        private static int c_refreshInterval1 = 200;
-        private static int c_refreshInterval2 = 1000;
+        private static int c_firstRefreshInterval = 200;
+        private static int c_refreshInterval = 1000;
         private static int c_searchInterval = 30000;
 
         private Thread m_startThread;
@@ -381,7 +381,7 @@ namespace Quest.Toad.SqlServer.NetworkUtils
             // Both timers fire once (AutoReset is false). The refresh timer first fires after 200
             // ms and then re-arms itself every 1000 ms. The stop timer ends the whole search after
             // c_searchInterval, which is 30000 ms by default.
-            m_timerRefresh = new System.Timers.Timer(c_refreshInterval1);
+            m_timerRefresh = new System.Timers.Timer(c_firstRefreshInterval);
             m_timerRefresh.AutoReset = false;
             m_timerRefresh.Elapsed += new ElapsedEventHandler(m_timerRefresh_Elapsed);
             m_timerRefresh.Start();
@@ -755,7 +755,7 @@ namespace Quest.Toad.SqlServer.NetworkUtils
             {
                 if (object.ReferenceEquals(sender, m_timerRefresh))
                 {
-                    m_timerRefresh.Interval = c_refreshInterval2;
+                    m_timerRefresh.Interval = c_refreshInterval;
                     m_timerRefresh.Start();
                 }
             }));
@@ -839,23 +839,23 @@ namespace Quest.Toad.SqlServer.NetworkUtils
                 switch (sortColumn)
                 {
                     case 0:
-                        ret = compareColumn1(item1, item2);
+                        ret = compareName(item1, item2);
                         break;
 
                     case 1:
-                        ret = compareColumn2(item1, item2);
+                        ret = compareIPAddress(item1, item2);
                         break;
 
                     case 2:
-                        ret = compareColumn3(item1, item2);
+                        ret = compareComment(item1, item2);
                         break;
 
                     case 3:
-                        ret = compareColumn4(item1, item2);
+                        ret = compareVersion(item1, item2);
                         break;
 
                     default:
-                        ret = compareColumn1(item1, item2);
+                        ret = compareName(item1, item2);
                         break;
                 }
 
@@ -864,12 +864,12 @@ namespace Quest.Toad.SqlServer.NetworkUtils
 
             }
 
-            private static int compareColumn1(ListViewItem item1, ListViewItem item2)
+            private static int compareName(ListViewItem item1, ListViewItem item2)
             {
                 return string.Compare(item1.Text, item2.Text);
             }
 
-            private static int compareColumn2(ListViewItem item1, ListViewItem item2)
+            private static int compareIPAddress(ListViewItem item1, ListViewItem item2)
             {
                 ServerInfo info1 = item1.Tag as ServerInfo;
                 ServerInfo info2 = item2.Tag as ServerInfo;
@@ -879,16 +879,16 @@ namespace Quest.Toad.SqlServer.NetworkUtils
                 if (info1 != null && info2 == null)
                     return 1;
                 if (info1 == null && info2 == null)
-                    return compareColumn1(item1, item2);
+                    return compareName(item1, item2);
 
                 int ret = cmpIp(info1.IPAddress, info2.IPAddress);
 
                 if (ret == 0)
-                    return compareColumn1(item1, item2);
+                    return compareName(item1, item2);
                 return ret;
             }
 
-            private static int compareColumn3(ListViewItem item1, ListViewItem item2)
+            private static int compareComment(ListViewItem item1, ListViewItem item2)
             {
                 ServerInfo info1 = item1.Tag as ServerInfo;
                 ServerInfo info2 = item2.Tag as ServerInfo;
@@ -898,23 +898,23 @@ namespace Quest.Toad.SqlServer.NetworkUtils
                 if (info1 != null && info2 == null)
                     return 1;
                 if (info1 == null && info2 == null)
-                    return compareColumn1(item1, item2);
+                    return compareName(item1, item2);
 
                 int ret = string.Compare(info1.Comment, info2.Comment, true);
 
                 if (ret == 0)
-                    return compareColumn1(item1, item2);
+                    return compareName(item1, item2);
                 return ret;
             }
 
-            private static int compareColumn4(ListViewItem item1, ListViewItem item2)
+            private static int compareVersion(ListViewItem item1, ListViewItem item2)
             {
                 string version1 = item1.SubItems[3].Text;
                 string version2 = item2.SubItems[3].Text;
                 int ret = string.Compare(version1, version2, true);
 
                 if (ret == 0)
-                    return compareColumn1(item1, item2);
+                    return compareName(item1, item2);
                 return ret;
             }
 

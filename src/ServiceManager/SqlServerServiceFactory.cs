@@ -11,11 +11,11 @@ namespace Quest.Toad.SqlServer.ServiceManager
 	{
 		public override Control GetServiceDefinitionControl(IService service)
 		{
-			SqlServerServiceControl sql  = new SqlServerServiceControl();
+			SqlServerServiceControl control = new SqlServerServiceControl();
 			// A null service leaves the new control without a service.
 			if(service!=null)
-				sql.Service = service;
-			return sql;
+				control.Service = service;
+			return control;
 		}
 		public override bool CreateServiceXml(Control control, System.Xml.XmlElement elemRoot)
 		{

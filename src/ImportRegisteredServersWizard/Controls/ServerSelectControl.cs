@@ -91,14 +91,14 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.Controls
             }
             else // node is not root so get its parent
             {
-                TreeListNode paretnode = getOriginalParent(originalParentNode);
-                foreach (TreeListNode checknode in paretnode.Nodes)
+                TreeListNode parentNode = getOriginalParent(originalParentNode);
+                foreach (TreeListNode checknode in parentNode.Nodes)
                 {
                     if (checknode.Tag == originalParentNode)
                         return checknode;
                 }
                 //if not found then create a new one - this will already have happen if Expand All was clicked
-                return CreateNodeSource(paretnode.Id, originalParentNode);
+                return CreateNodeSource(parentNode.Id, originalParentNode);
             }
         }
 
@@ -168,11 +168,11 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.Controls
         }
 
         // when a node is moved 
-        private TreeListNode CreateNodeSource(TreeListNode paretntnode, BaseNode node)
+        private TreeListNode CreateNodeSource(TreeListNode parentNode, BaseNode node)
         {
             // This differs from the other overload only in taking the parent node instead of its
             // id.
-            TreeListNode topNode = m_fromTree.AppendNode(node.Text, paretntnode.Id,
+            TreeListNode topNode = m_fromTree.AppendNode(node.Text, parentNode.Id,
                 node.ImageIndex, node.SelectedImageIndex, node.ImageIndex);
 
             topNode.Tag = node;
@@ -435,11 +435,11 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.Controls
                 // This builds a path from the parent path and the group name, for example "A" and
                 // "B" give "A\B" on Windows. The recursion passes that full path down to the next
                 // level.
-                root.FullPath2 = GroupName + System.IO.Path.DirectorySeparatorChar + s;
+                root.FullPath = GroupName + System.IO.Path.DirectorySeparatorChar + s;
                 parent.AddChild(root);
                 root.LoadFromRegister();
 
-                LoadGroups(root.FullPath2, root);
+                LoadGroups(root.FullPath, root);
             }
         }
 
@@ -471,7 +471,7 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.Controls
             return result;
         }
 
-        private void GetImportNodes(TreeListNode parentNode, List<string> ar)
+        private void GetImportNodes(TreeListNode parentNode, List<string> result)
         {
             foreach (TreeListNode node in parentNode.Nodes)
             {
@@ -480,11 +480,11 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.Controls
                 // names.
                 if (bnode.CanMove)
                 {
-                    ar.Add(bnode.Text);
+                    result.Add(bnode.Text);
                 }
                 if (node.Nodes.Count > 0)
                 {
-                    GetImportNodes(node, ar);
+                    GetImportNodes(node, result);
                 }
             }
         }

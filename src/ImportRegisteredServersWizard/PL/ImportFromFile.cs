@@ -106,7 +106,7 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
             //--------------------------
             //and make the recursion go down under the top parsed platform node            
             //the root already exists so we may access it via the rootNode static var.
-            DeserialHepler(rootNode, dbNode);
+            DeserialHelper(rootNode, dbNode);
 
             return;
         }
@@ -115,7 +115,7 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
         /// Recursively copies servergroup and server elements under node. Unknown elements are
         /// skipped.
         /// </summary>
-        static void DeserialHepler(BaseNode node, XmlNode xmlNode)
+        static void DeserialHelper(BaseNode node, XmlNode xmlNode)
         {
             XmlNode xnSubNode;
             BaseNode tnSubnode;
@@ -134,7 +134,7 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
 
                     if ( xnSubNode.HasChildNodes )
                     {
-                       DeserialHepler(tnSubnode, xnSubNode);
+                       DeserialHelper(tnSubnode, xnSubNode);
                     }
                     continue;
                 }
@@ -147,7 +147,7 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
                     {
                         if ( xnSubNode.HasChildNodes )
                         {
-                            DeserialHepler(node, xnSubNode);
+                            DeserialHelper(node, xnSubNode);
                         }
                         continue;
                     }

@@ -25,7 +25,7 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
         }
       
         private string m_fullpath = string.Empty;
-        public string FullPath2
+        public string FullPath
         {
             get { return m_fullpath; }
             set { m_fullpath = value; }
@@ -76,7 +76,7 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
         {
             // Each registered server under this group's path becomes a child node, and its server
             // name is also set in its connection parameters.
-            string[] serValue = ServerInfo.GetRegisteredServers(FullPath2);
+            string[] serValue = ServerInfo.GetRegisteredServers(FullPath);
 
             foreach (string ser in serValue)
             {
