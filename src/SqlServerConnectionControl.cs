@@ -703,8 +703,7 @@ namespace Quest.Toad.SqlServer
                     password = Encryption.Decrypt(this.editCtrlPassword.Text);
                 }
             }
-            SqlServerDmoConnectParams connectParams = new SqlServerDmoConnectParams(serverInstance, this.connectMediator.WindowsAuthentication, login, password);
-            return connectParams;
+            return new SqlServerDmoConnectParams(serverInstance, this.connectMediator.WindowsAuthentication, login, password);
         }
 
         #endregion Connection UI event handlers

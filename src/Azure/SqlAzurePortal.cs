@@ -21,10 +21,7 @@ namespace Quest.Toad.SqlServer.Azure
             if (Global.InvokeRequired)
                 Global.BeginInvoke(new EmptyArgumentDelegate(LaunchWebSite));
             else
-            {
-                string url = "toad://sqlazureportal/";
-                BrowserForm.Open(url);
-            }
+                BrowserForm.Open("toad://sqlazureportal/");
         }
     }
 }

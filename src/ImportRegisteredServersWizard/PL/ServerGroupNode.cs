@@ -12,7 +12,7 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
             // A group that can be moved shows the composite image for index 162; a group that
             // cannot be moved shows the plain index 162.
             ImageIndex = CompositeImageManager.CompositeImageIndex(EnumBWConversionMode.Slight, 162);
-            SelectedImageIndex = CompositeImageManager.CompositeImageIndex(EnumBWConversionMode.Slight, 162);;
+            SelectedImageIndex = CompositeImageManager.CompositeImageIndex(EnumBWConversionMode.Slight, 162);
         }
 
         public ServerGroupNode(string Text)
@@ -21,7 +21,7 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
             // The display text also becomes the registry path used when loading servers.
             m_fullpath = Text;
             ImageIndex = CompositeImageManager.CompositeImageIndex(EnumBWConversionMode.Slight, 162);
-            SelectedImageIndex = CompositeImageManager.CompositeImageIndex(EnumBWConversionMode.Slight, 162);;
+            SelectedImageIndex = CompositeImageManager.CompositeImageIndex(EnumBWConversionMode.Slight, 162);
         }
       
         private string m_fullpath = string.Empty;
