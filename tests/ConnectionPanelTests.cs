@@ -1,4 +1,4 @@
-// Job 1: the connection properties panel starts a new connection on this computer's first instance and edits one.
+// The connection properties panel starts a new connection on this computer's first instance and edits one.
 using System;
 using System.Linq;
 using System.Reflection;

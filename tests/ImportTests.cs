@@ -1,4 +1,4 @@
-// Job 10: the import wizard's sources read by the module's readers into its node trees, as the
+// The import wizard's sources read by the module's readers into its node trees, as the
 // wizard's source page joins them, and the merge of the chosen nodes into the connection hierarchy.
 using System;
 using System.Data;

@@ -1,4 +1,4 @@
-// Jobs 8 and 15: network servers and shares, through the native stand-ins in stubs/Win32.
+// Network servers and shares, through the native stand-ins in stubs/Win32.
 using System;
 using System.Linq;
 using System.Net;

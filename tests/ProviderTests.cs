@@ -1,4 +1,4 @@
-// Jobs 2, 4, 6 and 7: connect string, TRL, connection XML and the connection's description.
+// The connect string, TRL, connection XML and the connection's description.
 using System;
 using System.Data.SqlClient;
 using Microsoft.Win32;

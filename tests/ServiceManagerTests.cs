@@ -1,4 +1,4 @@
-// Job 12: the service manager panel, on the Windows services stand-in's sample data (stubs/ServiceProcess/services.xml).
+// The service manager panel, on the Windows services stand-in's sample data (stubs/ServiceProcess/services.xml).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,5 @@
-// Jobs 5, 8, 9 and 10 (central management server) against the SQL Server stand-in (stubs/SqlServer).
+// Connecting, browsing servers and databases, and the central management server import, against the
+// SQL Server stand-in (stubs/SqlServer).
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,4 +1,4 @@
-// Jobs 11, 13 and 16 as the Shell joins them: silent import at first start, Microsoft tool paths,
+// The Shell's start as it joins the module: silent import at first start, Microsoft tool paths,
 // provider settings kept between runs. Each "start" runs in its own AppDomain (its own statics).
 using System;
 using System.IO;
@@ -18,11 +18,11 @@ using Xunit;
 
 namespace Tests
 {
-	public class ShellJobsTests : IDisposable
+	public class ShellTests : IDisposable
 	{
-		private readonly string folder = Path.Combine(Path.GetTempPath(), "ShellJobsTests-" + Guid.NewGuid().ToString("N"));
+		private readonly string folder = Path.Combine(Path.GetTempPath(), "ShellTests-" + Guid.NewGuid().ToString("N"));
 
-		public ShellJobsTests()
+		public ShellTests()
 		{
 			Directory.CreateDirectory(folder);
 		}
@@ -60,9 +60,9 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job11SilentImportAddsRegisteredServersAtFirstStartOnly()
+		public void SilentImportAddsRegisteredServersAtFirstStartOnly()
 		{
-			using (ScratchKey group = new ScratchKey(Registry.CurrentUser, @"Software\Microsoft\Microsoft SQL Server\80\Tools\SQLEW\Registered Servers X\ShellJob11"))
+			using (ScratchKey group = new ScratchKey(Registry.CurrentUser, @"Software\Microsoft\Microsoft SQL Server\80\Tools\SQLEW\Registered Servers X\ShellSilentImport"))
 			{
 				group.Key.SetValue(@"SRV11\ONE", new byte[] { 1 });
 				group.Key.SetValue("SRV11TWO", new byte[] { 1 });
@@ -75,7 +75,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job13ToolPathsComeFromRegistryAndExistingFiles()
+		public void ToolPathsComeFromRegistryAndExistingFiles()
 		{
 			Directory.CreateDirectory(Path.Combine(folder, "Binn"));
 			File.WriteAllText(Path.Combine(folder, "Binn", "SQL Server Enterprise Manager.MSC"), "");
@@ -117,7 +117,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job16WelcomePageChoiceAndAutoInvokeFlagAreKeptBetweenRuns()
+		public void WelcomePageChoiceAndAutoInvokeFlagAreKeptBetweenRuns()
 		{
 			Assert.Equal(new[] { true, true, false }, (bool[])Start(folder, WizardStart));
 			Assert.Equal(new[] { false, true, false }, (bool[])Start(folder, WizardStart));
