@@ -325,7 +325,7 @@ namespace Quest.Toad.SqlServer
             connDetails.NetworkPacketSize = Convert.ToInt32(this.seNetworkPacketSize.Value);
             setNetworkProtocol(connDetails);
 
-            SyncronizeExtraParameters(connectOptions);
+            SynchronizeExtraParameters(connectOptions);
             // Another provider's mediator takes the shared settings back from the copy.
             if (!object.ReferenceEquals(connDetails, connectOptions))
             {
@@ -352,7 +352,7 @@ namespace Quest.Toad.SqlServer
         /// entries with no grid row by ordinal name comparison are removed. Removal is gathered in
         /// a list first because the dictionary cannot change while it is enumerated.
         /// </summary>
-        private void SyncronizeExtraParameters(ConnectMediator connectOptions)
+        private void SynchronizeExtraParameters(ConnectMediator connectOptions)
         {
             var sqlMediator = connectOptions as SqlServerConnectMediator;
             if (sqlMediator != null)

@@ -232,12 +232,12 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
         {
             foreach (TreeNode parentNode in coll)
             {
-                string sTypeExitstingNode = parentNode.GetType().Name;
+                string sTypeExistingNode = parentNode.GetType().Name;
                 string sTypeNode = node.GetType().Name;
 
                 // A node matches when it has the same runtime type and the same trimmed text,
                 // ignoring case; the search continues into each node's subtree.
-                if ((sTypeExitstingNode == sTypeNode) &&
+                if ((sTypeExistingNode == sTypeNode) &&
                     parentNode.Text.Trim().Equals(node.Text.Trim(), StringComparison.CurrentCultureIgnoreCase))
                 {
                     return true;
