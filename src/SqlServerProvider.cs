@@ -49,7 +49,7 @@ namespace Quest.Toad.SqlServer
 
 		public override string Scheme {
 			get {
-				return "sqlserver";
+				return SqlServerTrlParser.SCHEME_TYPE;
 			}
 		}
 

@@ -37,7 +37,7 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
                     _slstnNodes = new SortedList<int, BaseNode>(64);
                     // The root registers itself under ID 0 so lookups by ID can find it as well as
                     // its descendants.
-                    _slstnNodes[0] = this;
+                    _slstnNodes[RootNodeID] = this;
                 }
                 return _slstnNodes;
             }
@@ -45,7 +45,7 @@ namespace Quest.Toad.SqlServer.ImportRegisteredServersWizard.PL
 
         public override int ID
         {
-            get { return 0; }
+            get { return RootNodeID; }
         }
 
         protected override int TakeNewID()

@@ -116,7 +116,7 @@ namespace Quest.Toad.ConnectionManager
 		{
 			get
 			{
-				return "SqlServer";
+				return SqlServerProvider.SQLSERVER_TYPE;
 			}
 		}
 		
